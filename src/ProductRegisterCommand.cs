@@ -506,7 +506,7 @@ namespace MovieMaker.Permission
             //except failure error
             else if ((int)ERROR_CODE_ENUM.ERROR_NO != nResult)
             {
-                message = LanguageExtend._T("ProductRegisterCommand_Invalid_License_Or_Activation_Code_Message");
+                message = LanguageExtend._T("ProductRegisterCommand_Invalid_License_Or_Activation_Code_Message", nResult);
                 return false;
             }
 

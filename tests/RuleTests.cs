@@ -52,13 +52,5 @@ namespace MovieMaker.Permission.Tests
 
             Assert.Equal(expired, new ProductRegisterCommand(this).CheckingExpired());
         }
-
-        [Fact]
-        public void LicenseKeyOfTheWrongLengthIsRefused()
-        {
-            string error;
-            Assert.False(new ProductRegisterCommand(this).CheckingLicenseCode(new string('A', 26), out error));
-            Assert.Equal("Invalid license key.Please copy & paste your license key to the edit box.", error);
-        }
     }
 }

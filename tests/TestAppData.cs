@@ -30,6 +30,21 @@ namespace MovieMaker.Permission.Tests
             Directory.CreateDirectory(PathUtils.PasCheckCachePath);
         }
 
+        /// <summary>
+        /// Copies the stand-in licence client, built beside the tests, into PathUtils.PasCheckCachePath.
+        /// </summary>
+        protected void InstallStandIn()
+        {
+            foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "MovieMaker.P*"))
+            {
+                string name = Path.GetFileName(file);
+                if (name.StartsWith("MovieMaker.PasCheck.exe") || name == "MovieMaker.Permission.dll")
+                {
+                    File.Copy(file, Path.Combine(PathUtils.PasCheckCachePath, name));
+                }
+            }
+        }
+
         public void Log(LogType logType, string message)
         {
             this.Logged.Add(logType + " " + message);
