@@ -59,8 +59,7 @@ namespace MovieMaker.Permission.Tests
             Assert.True(this._Register.CheckingOnline(out error));
             Assert.Equal(string.Empty, error);
 
-            File.WriteAllText(Path.Combine(PathUtils.PasCheckCachePath, "MovieMaker.PasCheck.exe.ini"), "[General]\n");
-            File.WriteAllText(Path.Combine(PathUtils.PasCheckCachePath, "MovieMaker.PasCheck.exe.key"), "key");
+            this.WriteActivationFiles("[General]\n", "key");
             Assert.False(this._Register.CheckingOnline(out error));
             Assert.Equal("Your license has expired or been disabled. Please contact customer support.", error);
         }

@@ -47,8 +47,7 @@ namespace MovieMaker.Permission.Tests
         [InlineData("[General]\n", "", false)]
         public void ActivationExpiresWhenTheKeyFileHasContentAndTheIniHasNoActivationCode(string ini, string key, bool expired)
         {
-            File.WriteAllText(Path.Combine(PathUtils.PasCheckCachePath, "MovieMaker.PasCheck.exe.ini"), ini);
-            File.WriteAllText(Path.Combine(PathUtils.PasCheckCachePath, "MovieMaker.PasCheck.exe.key"), key);
+            this.WriteActivationFiles(ini, key);
 
             Assert.Equal(expired, new ProductRegisterCommand(this).CheckingExpired());
         }

@@ -45,6 +45,15 @@ namespace MovieMaker.Permission.Tests
             }
         }
 
+        /// <summary>
+        /// Writes the licence client's cached activation, its .ini and .key files.
+        /// </summary>
+        protected void WriteActivationFiles(string ini, string key)
+        {
+            File.WriteAllText(Path.Combine(PathUtils.PasCheckCachePath, "MovieMaker.PasCheck.exe.ini"), ini);
+            File.WriteAllText(Path.Combine(PathUtils.PasCheckCachePath, "MovieMaker.PasCheck.exe.key"), key);
+        }
+
         public void Log(LogType logType, string message)
         {
             this.Logged.Add(logType + " " + message);
