@@ -8,7 +8,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -522,14 +521,14 @@ namespace MovieMaker.Permission
         {
             byte[] bytes = Encoding.UTF8.GetBytes(data);
             MD5CryptoServiceProvider md5CryptoServiceProvider = new MD5CryptoServiceProvider();
-            byte[] mbybArry = md5CryptoServiceProvider.ComputeHash(bytes);
-            string arryString = string.Empty;
-            for (int i = 0; i < mbybArry.Length; ++i)
+            byte[] hashBytes = md5CryptoServiceProvider.ComputeHash(bytes);
+            string hashString = string.Empty;
+            for (int i = 0; i < hashBytes.Length; ++i)
             {
-                arryString = string.Format("{0}{1}", arryString, mbybArry[i].ToString("x2"));
+                hashString = string.Format("{0}{1}", hashString, hashBytes[i].ToString("x2"));
             }
 
-            return arryString.ToLower();
+            return hashString.ToLower();
         }
 
         /// <summary>
