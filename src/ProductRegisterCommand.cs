@@ -20,7 +20,7 @@ namespace MovieMaker.Permission
         private const int LICENSE_KEY_LENGTH = 27;
         private const int LICENSE_BUFFER_SIZE = 28;
         private const string APP_NAME = "SolreVio MovieMaker";
-        private string APP_VERSION = string.Empty;
+        private string _AppVersion = string.Empty;
 
         private ILog _Logger = null;
 
@@ -235,13 +235,13 @@ namespace MovieMaker.Permission
         /// <returns></returns>
         private string GetProductNameVersionNumber()
         {
-            if (string.IsNullOrEmpty(this.APP_VERSION))
+            if (string.IsNullOrEmpty(this._AppVersion))
             {
                 var versionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location);
-                APP_VERSION = string.Format("{0}.{1}.{2}", versionInfo.ProductMajorPart, versionInfo.ProductMinorPart, versionInfo.ProductBuildPart);
+                _AppVersion = string.Format("{0}.{1}.{2}", versionInfo.ProductMajorPart, versionInfo.ProductMinorPart, versionInfo.ProductBuildPart);
             }
 
-            return APP_VERSION;
+            return _AppVersion;
         }
 
         /// <summary>
